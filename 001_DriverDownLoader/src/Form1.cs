@@ -196,7 +196,7 @@ namespace Driver_DownLoader
             }
                 
             var item0 = listView.SelectedItems[0];
-            var id = item0.SubItems[1].Text;
+            var id = item0.SubItems[2].Text;
             if (MessageBox.Show("确定要下载 " + id + " 吗", "下载确认", MessageBoxButtons.OKCancel,MessageBoxIcon.Asterisk) == DialogResult.Cancel)
             {
                 return;

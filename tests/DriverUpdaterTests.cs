@@ -1,0 +1,121 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using Driver_DownLoader;
+using Xunit;
+
+namespace Tests
+{
+    public class DriverUpdaterTests : IClassFixture<FileServer>
+    {
+        private readonly FileServer _server;
+
+        public DriverUpdaterTests(FileServer server)
+        {
+            _server = server;
+        }
+
+        [Fact]
+        public void ListsLockDriversOnStart() => Run(form =>
+        {
+            var rows = Rows(form);
+            Assert.Equal(new[] {"1", "八百", "6850", "", "1.1", "未下载"}, rows[0].Take(6));
+            Assert.Equal(new[] {"6850", "HY-5", "PR-9"}, rows.Select(r => r[2]));
+        });
+
+        [Fact]
+        public void EachTypeListsItsOwnDrivers() => Run(form =>
+        {
+            var expected = new[]
+            {
+                ("身份证阅读器", "SS-628"), ("会员卡阅读器", "URF-R330"), ("鹅暖石主程序", "正式版"),
+                ("公安对接", "GA-2019"), ("客控对接", "RCU-1"), ("门锁", "6850")
+            };
+            foreach (var (type, driverId) in expected)
+            {
+                Choose(form, type);
+                Assert.Equal(driverId, Rows(form)[0][2]);
+            }
+        });
+
+        [Fact]
+        public void DownloadsAndUnpacksDriver() => Run(form =>
+        {
+            Open(form, 0);
+            ProgramFolder.Answer(form, "更新成功", DialogResult.Cancel);
+            Assert.Equal(new[] {"1.1", "1.1", "已经是最新版"}, Rows(form)[0].Skip(3).Take(3));
+            Assert.True(File.Exists(Path.Combine(Application.StartupPath, "LockReader", "6850", "driver.ini")));
+        });
+
+        [Fact]
+        public void StateColumnComparesInstalledVersion() => Run(form =>
+        {
+            Install("6850", "1.0");
+            Install("HY-5", "2.0");
+            Install("PR-9", "1.2", "1.3");
+            Choose(form, "门锁");
+            var rows = Rows(form).Select(r => r[3] + " " + r[5]);
+            Assert.Equal(new[] {"1.0 有更新", "2.0 已经是最新版", "未知版本号 已经是最新版"}, rows);
+        });
+
+        [Fact]
+        public void UpdateReplacesOlderVersion() => Run(form =>
+        {
+            Install("6850", "1.0");
+            Choose(form, "门锁");
+            Open(form, 0);
+            ProgramFolder.Answer(form, "更新成功", DialogResult.Cancel);
+            Assert.Equal(new[] {"1.1", "1.1", "已经是最新版"}, Rows(form)[0].Skip(3).Take(3));
+        });
+
+        [Fact]
+        public void FailedDownloadUnpacksNothing() => Run(form =>
+        {
+            Open(form, 2);
+            var current = typeof(Form1).GetField("curFile", BindingFlags.NonPublic | BindingFlags.Instance);
+            ProgramFolder.WaitFor(() => form.Invoke((Func<object>) (() => current.GetValue(form) == null ? "" : null)));
+            Assert.False(Directory.Exists(Path.Combine(Application.StartupPath, "LockReader", "PR-9")));
+            Assert.Single((FormCollection) form.Invoke((Func<FormCollection>) (() => Application.OpenForms)));
+        });
+
+        private void Run(Action<Form1> test, [CallerMemberName] string name = null)
+        {
+            ProgramFolder.Run(test, name, _server?.Port ?? 0);
+        }
+
+        private static void Install(string driverId, params string[] versions)
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Application.StartupPath, "LockReader", driverId));
+            foreach (var version in versions) File.WriteAllText(Path.Combine(dir.FullName, version + ".txt"), "");
+        }
+
+        private static string[][] Rows(Form1 form)
+        {
+            var list = (ListView) form.Controls["listView1"];
+            return (string[][]) form.Invoke((Func<string[][]>) (() => list.Items.Cast<ListViewItem>()
+                .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray()));
+        }
+
+        private static void Choose(Form1 form, string type)
+        {
+            form.Invoke((Action) (() => ((RadioButton) form.Controls[type]).PerformClick()));
+        }
+
+        // A double-click on the row, confirmed.
+        private static void Open(Form1 form, int row)
+        {
+            var list = (ListView) form.Controls["listView1"];
+            var doubleClick = typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            form.BeginInvoke((Action) (() =>
+            {
+                list.Items[row].Selected = true;
+                doubleClick.Invoke(list, new object[] {EventArgs.Empty});
+            }));
+            ProgramFolder.Answer(form, "下载确认", DialogResult.OK);
+            form.Invoke((Action) (() => { }));
+        }
+    }
+}
