@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
@@ -72,13 +74,35 @@ namespace Tests
         });
 
         [Fact]
-        public void FailedDownloadUnpacksNothing() => Run(form =>
+        public void FailedDownloadIsReportedAndUnpacksNothing() => Run(form =>
         {
             Open(form, 2);
-            var current = typeof(Form1).GetField("curFile", BindingFlags.NonPublic | BindingFlags.Instance);
-            ProgramFolder.WaitFor(() => form.Invoke((Func<object>) (() => current.GetValue(form) == null ? "" : null)));
+            ProgramFolder.Answer(form, "下载失败", DialogResult.OK);
             Assert.False(Directory.Exists(Path.Combine(Application.StartupPath, "LockReader", "PR-9")));
-            Assert.Single((FormCollection) form.Invoke((Func<FormCollection>) (() => Application.OpenForms)));
+            Assert.False(File.Exists(Path.Combine(Application.StartupPath, "logs", "PR-9.tmp")));
+        });
+
+        [Fact]
+        public void SecondDownloadIsRefusedWhileFirstRuns() => Run(form =>
+        {
+            Install("HY-5", "2.0");
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint) silent.LocalEndpoint).Port);
+            Open(form, 0);
+            Open(form, 1, "");
+            Assert.True(File.Exists(Path.Combine(Application.StartupPath, "LockReader", "HY-5", "2.0.txt")));
+            var current = typeof(Form1).GetField("curFile", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Equal("6850", ((FileDown) form.Invoke((Func<object>) (() => current.GetValue(form)))).Id);
+        });
+
+        [Fact]
+        public void UnreachableServerIsReported() => Run(form =>
+        {
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:9");
+            form.BeginInvoke((Action) (() => ((RadioButton) form.Controls["身份证阅读器"]).PerformClick()));
+            ProgramFolder.Answer(form, "获取驱动列表失败", DialogResult.OK);
+            Assert.Empty(Rows(form));
         });
 
         private void Run(Action<Form1> test, [CallerMemberName] string name = null)
@@ -104,8 +128,8 @@ namespace Tests
             form.Invoke((Action) (() => ((RadioButton) form.Controls[type]).PerformClick()));
         }
 
-        // A double-click on the row, confirmed.
-        private static void Open(Form1 form, int row)
+        // A double-click on the row, and the box it shows answered.
+        private static void Open(Form1 form, int row, string caption = "下载确认")
         {
             var list = (ListView) form.Controls["listView1"];
             var doubleClick = typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -114,7 +138,7 @@ namespace Tests
                 list.Items[row].Selected = true;
                 doubleClick.Invoke(list, new object[] {EventArgs.Empty});
             }));
-            ProgramFolder.Answer(form, "下载确认", DialogResult.OK);
+            ProgramFolder.Answer(form, caption, DialogResult.OK);
             form.Invoke((Action) (() => { }));
         }
     }

@@ -61,6 +61,15 @@ namespace Tests
             Assert.Equal("502", (string) JObject.Parse(_api.Send(HttpMethod.Post, "readCard", "room=8101"))["sysCall"]);
         }
 
+        // In a child process, while this one holds the port.
+        [Fact]
+        public void PortInUseDoesNotCrash() => ProgramFolder.Run(() =>
+        {
+            var second = new SimpleHttpServer(10826);
+            second.Start();
+            ProgramFolder.WaitFor(() => second.IsRunning() ? null : "");
+        });
+
         [Fact]
         public void MeituanOrderNeedsHotelCodeAndOta()
         {

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Driver_DownLoader;
@@ -14,6 +15,7 @@ namespace Tests
     // The driver updater works in Application.StartupPath, which under Mono is the folder of the program that runs.
     // A test of it therefore runs again in a child process, `mono Tests.exe TestName`, from a new folder that holds
     // 驱动更新下载.exe, with http_proxy pointed at the stand-in file server as the README starts it.
+    // A test that must see a crash runs there too: the test host lets a thread's unhandled exception pass.
     public static class ProgramFolder
     {
         private static bool _inChild;
@@ -23,7 +25,8 @@ namespace Tests
             _inChild = true;
             try
             {
-                typeof(DriverUpdaterTests).GetMethod(args[0]).Invoke(new DriverUpdaterTests(null), null);
+                var type = new[] {typeof(DriverUpdaterTests), typeof(HardwareComponentTests)}.First(t => t.GetMethod(args[0]) != null);
+                type.GetMethod(args[0]).Invoke(Activator.CreateInstance(type, new object[] {null}), null);
                 return 0;
             }
             catch (TargetInvocationException e)
@@ -49,6 +52,22 @@ namespace Tests
                 return;
             }
 
+            Run(testName, proxyPort);
+        }
+
+        public static void Run(Action test, [CallerMemberName] string testName = null)
+        {
+            if (_inChild)
+            {
+                test();
+                return;
+            }
+
+            Run(testName, 0);
+        }
+
+        private static void Run(string testName, int proxyPort)
+        {
             var dir = Path.Combine(Path.GetTempPath(), "driver-updater-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             try

@@ -72,6 +72,8 @@ namespace Driver_DownLoader
                 fileDown.Status = FileDown.FileDownStatus.Error;
                 fileDown.ErrorCount++;
                 fileDown.ErrorMsg = e.Error.Message;
+                File.Delete(tempPath + fileDown.Id + ".tmp");
+                MessageBox.Show("下载失败: " + fileDown.ErrorMsg, "下载失败");
             }
 
             if (fileDown.Status != FileDown.FileDownStatus.Doing)
@@ -100,8 +102,18 @@ namespace Driver_DownLoader
             var url = string.Format("http://file.example/cloudpms_driver/{0}.json?now={1}", productType,
                 DateTime.UtcNow);
 
-            var http = new HttpClient();
-            var jArray = JsonConvert.DeserializeObject<Hashtable>(http.GetStringAsync(url).Result)["data"] as JArray;
+            using var http = new HttpClient();
+            JArray jArray;
+            try
+            {
+                jArray = JsonConvert.DeserializeObject<Hashtable>(http.GetStringAsync(url).Result)["data"] as JArray;
+            }
+            catch (Exception ex)
+            {
+                listView1.Items.Clear();
+                MessageBox.Show("获取驱动列表失败: " + ex.GetBaseException().Message, "获取驱动列表失败");
+                return;
+            }
             if (jArray == null) return;
             listView1.Items.Clear();
             foreach (var item in jArray)
@@ -169,6 +181,12 @@ namespace Driver_DownLoader
         {
             var listView = (ListView) sender;
             if (listView.SelectedItems.Count <= 0) return;
+            if (MyWebClient.IsBusy)
+            {
+                MessageBox.Show("当前正在下载其他文件");
+                return;
+            }
+
             var runningList = Process.GetProcessesByName(MelrevioLocker).ToList();
             if (runningList.Count > 0)
             {

@@ -65,6 +65,7 @@ namespace PrileLia
                     MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
                 if (r != MessageBoxResult.OK)
                 {
+                    Shutdown();
                     return;
                 }
 

@@ -128,6 +128,7 @@ namespace PrileLia
             }
 
             var value = portsKey.GetValue(name);
+            portsKey.Close();
             reg.Close();
             return value?.ToString() ?? "";
         }
@@ -143,6 +144,7 @@ namespace PrileLia
             }
 
             portsKey.SetValue(name, strVal);
+            portsKey.Close();
             reg.Close();
         }
 

@@ -214,13 +214,15 @@ namespace PrileLia
                 myReg?.SetValue(CpmsRegistryKey, exePath);
             }
 
+            myReg?.Close();
             reg.Close();
         }
 
         private void 通知栏右键菜单_Opening(object sender, EventArgs e)
         {
             var reg = Registry.LocalMachine;
-            _开机自启ToolStripMenuItem.Image = reg.OpenSubKey(RegistryPath)?.GetValue(CpmsRegistryKey) != null
+            using var runKey = reg.OpenSubKey(RegistryPath);
+            _开机自启ToolStripMenuItem.Image = runKey?.GetValue(CpmsRegistryKey) != null
                 ? PrileLia.Properties.Resources.ss16
                 : null;
             reg.Close();

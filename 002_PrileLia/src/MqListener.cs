@@ -30,14 +30,14 @@ namespace PrileLia
                 return;
             }
 
-            var json =
-                new HttpClient()
-                    .GetStringAsync($"http://file.vendor.example/cloudpms_driver/enuanshi_mq.json?now={DateTime.UtcNow}")
-                    .Result;
-            var mqJson = EncryptUtil.AesDecrypt(json);
-            var configDir = JsonConvert.DeserializeObject<Dictionary<string, string>>(mqJson);
             try
             {
+                var json =
+                    new HttpClient()
+                        .GetStringAsync($"http://file.vendor.example/cloudpms_driver/enuanshi_mq.json?now={DateTime.UtcNow}")
+                        .Result;
+                var mqJson = EncryptUtil.AesDecrypt(json);
+                var configDir = JsonConvert.DeserializeObject<Dictionary<string, string>>(mqJson);
                 _password = (string) configDir["password"];
                 _port = Convert.ToInt32(configDir["port"]);
                 _hostName = (string) configDir["hostName"];
@@ -101,14 +101,22 @@ namespace PrileLia
                 return;
             }
 
-            using (var connection = ConnectionFactory.CreateConnection())
+            try
             {
-                using (var channel = connection.CreateModel())
+                using (var connection = ConnectionFactory.CreateConnection())
                 {
-                    PoliceConsumer(channel);
-                    ThirdProductConsumer(channel);
-                    Thread.Sleep(-1);
+                    using (var channel = connection.CreateModel())
+                    {
+                        PoliceConsumer(channel);
+                        ThirdProductConsumer(channel);
+                        Thread.Sleep(-1);
+                    }
                 }
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e);
+                MessageBox.Show("对接公安模块出现异常情况, 请联系软件开发商");
             }
         }
 

@@ -49,7 +49,16 @@ namespace PrileLia
         {
             _listener = new HttpListener();
             _listener.Prefixes.Add("http://*:" + port + "/");
-            _listener.Start();
+            try
+            {
+                _listener.Start();
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e);
+                return;
+            }
+
             while (true)
             {
                 try
