@@ -46,11 +46,9 @@ namespace Driver_DownLoader
                 Directory.CreateDirectory(tempPath);
             }
 
-            var item = curFile;
-            item.Status = FileDown.FileDownStatus.Doing;
-            item.BeginTime = DateTime.Now;
-            MyWebClient.DownloadFileAsync(new Uri(item.Url), tempPath + item.Id + ".tmp");               
-            curFile = item;
+            curFile.Status = FileDown.FileDownStatus.Doing;
+            curFile.BeginTime = DateTime.Now;
+            MyWebClient.DownloadFileAsync(new Uri(curFile.Url), tempPath + curFile.Id + ".tmp");
         }
 
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
@@ -123,8 +121,7 @@ namespace Driver_DownLoader
                 var driverId = $"{item["driverId"]}";
                 var version = $"{item["version"]}";
                 var downLoadUrl = $"{item["downLoadUrl"]}";
-                var temp = new ListViewItem(new[] {id, driverProducer, driverId, GetCurrentVersion(productType, driverId), version, GetState(productType, driverId, version), downLoadUrl});
-                listView1.Items.AddRange(new[] {temp});
+                listView1.Items.Add(new ListViewItem(new[] {id, driverProducer, driverId, GetCurrentVersion(productType, driverId), version, GetState(productType, driverId, version), downLoadUrl}));
             }
         }
 
@@ -139,12 +136,12 @@ namespace Driver_DownLoader
             return LockReader;
         }
 
-        private string GetCurrentVersion(string pruductType, string driverId)
+        private string GetCurrentVersion(string productType, string driverId)
         {
             string dir = Application.StartupPath;
             if (!鹅暖石主程序.Checked)
             {
-                dir = Application.StartupPath + $"\\{pruductType}\\{driverId}";
+                dir = Application.StartupPath + $"\\{productType}\\{driverId}";
             }
             
             if (!Directory.Exists(dir)) return "";
@@ -156,12 +153,12 @@ namespace Driver_DownLoader
             return fileName.Substring(0, fileName.Length - ".txt".Length);
         }
 
-        private string GetState(string pruductType, string driverId, string version)
+        private string GetState(string productType, string driverId, string version)
         {
             string dir = Application.StartupPath;
             if (!鹅暖石主程序.Checked)
             {
-                dir = Application.StartupPath + $"\\{pruductType}\\{driverId}";
+                dir = Application.StartupPath + $"\\{productType}\\{driverId}";
             }
             
             if (!Directory.Exists(dir)) return "未下载";
@@ -200,7 +197,7 @@ namespace Driver_DownLoader
                 string appRootDir = Application.StartupPath;
                 if (Directory.Exists(appRootDir))
                 {
-                    foreach (var item in Directory.GetFileSystemEntries(appRootDir, "*.*." + "txt"))
+                    foreach (var item in Directory.GetFileSystemEntries(appRootDir, "*.*.txt"))
                     {
                         if (File.Exists(item))
                         {
@@ -213,8 +210,8 @@ namespace Driver_DownLoader
                 }
             }
                 
-            var item0 = listView.SelectedItems[0];
-            var id = item0.SubItems[2].Text;
+            var selectedItem = listView.SelectedItems[0];
+            var id = selectedItem.SubItems[2].Text;
             if (MessageBox.Show("确定要下载 " + id + " 吗", "下载确认", MessageBoxButtons.OKCancel,MessageBoxIcon.Asterisk) == DialogResult.Cancel)
             {
                 return;
@@ -235,7 +232,7 @@ namespace Driver_DownLoader
                     return;
                 }
             }
-            curFile = new FileDown {Url = item0.SubItems[item0.SubItems.Count - 1].Text, Id = id};
+            curFile = new FileDown {Url = selectedItem.SubItems[selectedItem.SubItems.Count - 1].Text, Id = id};
             StartDown();
         }
 

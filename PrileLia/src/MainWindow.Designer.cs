@@ -21,7 +21,7 @@ namespace PrileLia
         private System.Windows.Forms.ToolStripMenuItem _退出ToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem _显示ToolStripMenuItem;
         
-        public void Inita()
+        public void InitializeNotifyIcon()
         {
             _notifyIcon1 = new System.Windows.Forms.NotifyIcon();
             _通知栏右键菜单 = new System.Windows.Forms.ContextMenuStrip();
@@ -174,8 +174,8 @@ namespace PrileLia
                 return;
             }
 
-            var current = System.Diagnostics.Process.GetCurrentProcess();
-            System.Diagnostics.Process.GetProcessesByName(current.ProcessName).ToList().ForEach(process =>
+            var current = Process.GetCurrentProcess();
+            Process.GetProcessesByName(current.ProcessName).ToList().ForEach(process =>
             {
                 if (process.Id != current.Id)
                 {
@@ -195,8 +195,8 @@ namespace PrileLia
         private void 开机自启ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             var reg = Registry.LocalMachine;
-            var myReg = reg.CreateSubKey(RegistryPath);
-            if (myReg?.GetValue(CpmsRegistryKey) != null)
+            var runKey = reg.CreateSubKey(RegistryPath);
+            if (runKey?.GetValue(CpmsRegistryKey) != null)
             {
                 var result =
                     System.Windows.MessageBox.Show(
@@ -205,16 +205,16 @@ namespace PrileLia
                         MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
                 if (result == MessageBoxResult.OK)
                 {
-                     myReg?.DeleteValue(CpmsRegistryKey);
+                    runKey?.DeleteValue(CpmsRegistryKey);
                 }
             }
             else
             {
                 var exePath = Process.GetCurrentProcess().MainModule.FileName;
-                myReg?.SetValue(CpmsRegistryKey, exePath);
+                runKey?.SetValue(CpmsRegistryKey, exePath);
             }
 
-            myReg?.Close();
+            runKey?.Close();
             reg.Close();
         }
 

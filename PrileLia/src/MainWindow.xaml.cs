@@ -14,10 +14,10 @@ namespace PrileLia
         {
             _httpServer = new SimpleHttpServer(10826);
             _httpServer.Start();
-            MqListener.GetInstanse().Start();
+            MqListener.GetInstance().Start();
 
             InitializeComponent();
-            Inita();
+            InitializeNotifyIcon();
         }
 
         protected override void OnClosing(CancelEventArgs e)

@@ -22,7 +22,7 @@ namespace PrileLia
                 return "您没有开通 OTA 对接服务";
             }
             
-            var mq = MqListener.GetInstanse();
+            var mq = MqListener.GetInstance();
             if (!mq.MqEnable)
             {
                 return "后台配置异常，请联系软件开发商";

@@ -37,12 +37,12 @@ namespace PrileLia
                         .GetStringAsync($"http://file.vendor.example/cloudpms_driver/enuanshi_mq.json?now={DateTime.UtcNow}")
                         .Result;
                 var mqJson = EncryptUtil.AesDecrypt(json);
-                var configDir = JsonConvert.DeserializeObject<Dictionary<string, string>>(mqJson);
-                _password = (string) configDir["password"];
-                _port = Convert.ToInt32(configDir["port"]);
-                _hostName = (string) configDir["hostName"];
-                _userName = (string) configDir["userName"];
-                _virtualHost = (string) configDir["virtualHost"];
+                var config = JsonConvert.DeserializeObject<Dictionary<string, string>>(mqJson);
+                _password = config["password"];
+                _port = Convert.ToInt32(config["port"]);
+                _hostName = config["hostName"];
+                _userName = config["userName"];
+                _virtualHost = config["virtualHost"];
             }
             catch (Exception e)
             {
@@ -75,7 +75,7 @@ namespace PrileLia
 
         public ConnectionFactory ConnectionFactory { get; }
 
-        public static MqListener GetInstanse()
+        public static MqListener GetInstance()
         {
             return mqListener;
         }
@@ -109,7 +109,7 @@ namespace PrileLia
                     {
                         PoliceConsumer(channel);
                         ThirdProductConsumer(channel);
-                        Thread.Sleep(-1);
+                        Thread.Sleep(Timeout.Infinite);
                     }
                 }
             }
@@ -135,11 +135,11 @@ namespace PrileLia
                 var body = ea.Body;
                 var data = Encoding.UTF8.GetString(body);
                 Trace.WriteLine(data);
-                var deToken = EncryptUtil.AesDecrypt(data);
-                Trace.WriteLine(deToken);
+                var decryptedData = EncryptUtil.AesDecrypt(data);
+                Trace.WriteLine(decryptedData);
 
-                var server = new PoliceConnectService();
-                server.OnTextFrame(deToken);
+                var service = new PoliceConnectService();
+                service.OnTextFrame(decryptedData);
             };
             channel.BasicConsume(queueName, true, consumer);
         }

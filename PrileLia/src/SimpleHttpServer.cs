@@ -87,12 +87,12 @@ namespace PrileLia
                     Trace.WriteLine("返回数据-->    " + responseString + Environment.NewLine + Environment.NewLine);
                 }
             }
-            catch (Exception txe)
+            catch (Exception e)
             {
-                Trace.WriteLine("发生异常-->    " + txe.Message);
+                Trace.WriteLine("发生异常-->    " + e.Message);
                 responseString = new ResponseInfo(
                         sysCall: @"502",
-                        msg: "发生未知错误," + txe.Message,
+                        msg: "发生未知错误," + e.Message,
                         data: null
                     )
                     .toJsonString();
