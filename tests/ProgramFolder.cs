@@ -20,19 +20,20 @@ namespace Tests
     {
         private static bool _inChild;
 
-        public static int Main(string[] args)
+        // Ends by Environment.Exit: a return lets Mono abort the window's thread, which fails the run if it is painting.
+        public static void Main(string[] args)
         {
             _inChild = true;
             try
             {
                 var type = new[] {typeof(DriverUpdaterTests), typeof(HardwareComponentTests)}.First(t => t.GetMethod(args[0]) != null);
                 type.GetMethod(args[0]).Invoke(Activator.CreateInstance(type, new object[] {null}), null);
-                return 0;
+                Environment.Exit(0);
             }
             catch (TargetInvocationException e)
             {
                 Console.WriteLine(e.InnerException);
-                return 1;
+                Environment.Exit(1);
             }
         }
 
