@@ -35,12 +35,6 @@ namespace Driver_DownLoader
 
         private void StartDown()
         {
-            if (MyWebClient.IsBusy)
-            {
-                MessageBox.Show("当前正在下载其他文件");
-                return;
-            }
-
             if (!Directory.Exists(tempPath))
             {
                 Directory.CreateDirectory(tempPath);
