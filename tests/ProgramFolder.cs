@@ -20,20 +20,19 @@ namespace Tests
     {
         private static bool _inChild;
 
-        // Ends by Environment.Exit: a return lets Mono abort the window's thread, which fails the run if it is painting.
-        public static void Main(string[] args)
+        public static int Main(string[] args)
         {
             _inChild = true;
             try
             {
                 var type = new[] {typeof(DriverUpdaterTests), typeof(HardwareComponentTests)}.First(t => t.GetMethod(args[0]) != null);
                 type.GetMethod(args[0]).Invoke(Activator.CreateInstance(type, new object[] {null}), null);
-                Environment.Exit(0);
+                return 0;
             }
             catch (TargetInvocationException e)
             {
                 Console.WriteLine(e.InnerException);
-                Environment.Exit(1);
+                return 1;
             }
         }
 
@@ -50,6 +49,20 @@ namespace Tests
                 var list = (ListView) form.Controls["listView1"];
                 WaitFor(() => form.Invoke((Func<object>) (() => list.Items[0].SubItems.Count == 7 ? list : null)));
                 test(form);
+                // The window closes before the process ends: Mono aborts a thread that still runs at exit, and Windows
+                // Forms reports an abort that lands while a control paints, which fails the run.
+                while (!ui.Join(100))
+                {
+                    try
+                    {
+                        form.BeginInvoke((Action) form.Close);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The window is gone already and its thread is ending.
+                    }
+                }
+
                 return;
             }
 
